@@ -1,5 +1,4 @@
 using BepInEx.Configuration;
-using Terminal = global::Terminal;
 
 namespace ComfortHelper
 {
