@@ -182,11 +182,9 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        public bool enabled = true;
-
         public bool isActiveAndEnabled
         {
-            get { return this.enabled && this.gameObject.activeSelf; }
+            get { return this.gameObject.activeSelf; }
         }
     }
 
