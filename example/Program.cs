@@ -16,9 +16,10 @@ if (Player.m_localPlayer != null)
         tab.m_button.onClick.Invoke();
         Console.WriteLine("Tab " + Host.TabName(tab));
         IPieceList list = menu.m_pieceLists[menu.m_currentPieceList];
-        for (int tag = 0; tag < Math.Max(1, list.ShowTags ? list.TagCount : 0); tag++)
+        int tags = list.ShowTags ? list.TagCount : 0;
+        for (int tag = 0; tag < Math.Max(1, tags); tag++)
         {
-            if (list.ShowTags)
+            if (tags > 0)
             {
                 menu.SelectTag(tag);
                 Console.WriteLine("  " + list.GetTagDisplayName(tag));
