@@ -118,11 +118,11 @@ namespace ComfortHelper
             foreach (BuildUiPieceButton button in PieceButtonsRef(__instance))
             {
                 Piece piece = button.Piece;
-                bool plus = here && piece != null && piece.m_comfort > 0 && NearbyState.IsHere(piece);
+                bool showCheck = here && piece != null && piece.m_comfort > 0 && NearbyState.IsHere(piece);
                 Transform marker = button.transform.Find(CheckName);
                 if (marker == null)
                 {
-                    if (!plus)
+                    if (!showCheck)
                     {
                         continue;
                     }
@@ -130,8 +130,8 @@ namespace ComfortHelper
                     marker = CreateCheck(button.transform);
                 }
 
-                marker.gameObject.SetActive(plus);
-                if (plus)
+                marker.gameObject.SetActive(showCheck);
+                if (showCheck)
                 {
                     Color colour = NearbyState.Counts(piece) ? Green : Grey;
                     foreach (Image bar in marker.GetComponentsInChildren<Image>(true))
