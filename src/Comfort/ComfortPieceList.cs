@@ -55,10 +55,9 @@ namespace ComfortHelper
             }
 
             // Pieces with no group come last.
-            int none = System.Array.IndexOf(this._groups, Piece.ComfortGroup.None);
             if (present.Contains(Piece.ComfortGroup.None))
             {
-                this._availableTags.Add(none);
+                this._availableTags.Add(System.Array.IndexOf(this._groups, Piece.ComfortGroup.None));
             }
         }
 
